@@ -45,12 +45,6 @@ namespace Subassembly
           if (proxyDLLModified < templateModified)
             compileAssemblyFiles = true;
         }
-        else
-        {
-          // With an existing DLL and no template, nothing is loaded, so every forwarding method
-          // later finds its MethodInfo null.
-          return;
-        }
       }
 
       if (compileAssemblyFiles)
@@ -111,9 +105,10 @@ namespace Subassembly
 
 					if (cr.Errors.HasErrors)
 					{
-            // Errors.ToString() yields the collection's type name, not the individual compiler
-            // messages.
-            throw new System.ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+            string message = "Failed to compile assembly from source!";
+            foreach (System.CodeDom.Compiler.CompilerError error in cr.Errors)
+              message += Environment.NewLine + error.ToString();
+            throw new System.ApplicationException(message);
           }
 				}
 				finally
