@@ -77,8 +77,7 @@ namespace Subassembly
       try
       {
         Assembly assembly = Assembly.LoadFrom(dllFile);
-        // Passing true makes a missing type throw, which the catch below swallows, leaving the
-        // fields null.
+        // Passing true makes a missing type throw, which the catch below reports.
         Type proxyType = assembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_6_Zeile_2_V2020_1", true);
         _DrawMethod = proxyType.GetMethod("Draw");
         _GetLogicalNamesMethod = proxyType.GetMethod("GetLogicalNames");
@@ -86,8 +85,9 @@ namespace Subassembly
         _GetOutputParametersMethod = proxyType.GetMethod("GetOutputParameters");
         _subassemblyProxy = Activator.CreateInstance(proxyType);
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        throw new System.ApplicationException("Failed to load the proxy from " + dllFile + "!", ex);
       }
     }
 
